@@ -168,7 +168,7 @@ namespace ImportDocumentsTool
 
 		private static string GetStringAttribute(XmlNode attr)
 		{
-			return attr == null ? null : attr.InnerXml;
+			return attr == null ? null : attr.Value;
 		}
 
 		private static bool? GetBoolAttribute(XmlNode attr)

@@ -25,7 +25,7 @@ namespace ImportDocumentsTool.Tests
 				File.WriteAllText(file, "<httpServerSettings><plugins>"
 					+ "<plugin><settings><server serverAddress='a' /></settings></plugin>"
 					+ "<plugin><settings><server /><documentImport /></settings></plugin>"
-					+ "<plugin><settings><server serverAddress='c' /><documentImport process='True' /></settings></plugin>"
+					+ "<plugin><settings><server serverAddress='c' serverPassword='a&amp;b&lt;&quot;' /><documentImport process='True' importPath='x &amp; y' /></settings></plugin>"
 					+ "<plugin><settings><server serverAddress='d' /><documentImport process='yes' /></settings></plugin>"
 					+ "<plugin><settings><server serverAddress='e' /><documentImport process='' /></settings></plugin>"
 					+ "<plugin><settings><documentImport /></settings></plugin>"
@@ -34,6 +34,7 @@ namespace ImportDocumentsTool.Tests
 				var loaded = Settings.Load();
 				Assert.Equal(new[] { "c", "d", "e" }, loaded.Select(s => s.ServerRmsUrl));
 				Assert.Equal(new bool?[] { true, false, null }, loaded.Select(s => s.Process));
+				Assert.Equal(new[] { "a&b<\"", "x & y" }, new[] { loaded[0].ServerRmsPassword, loaded[0].ImportPath });
 			}
 			finally
 			{
