@@ -55,14 +55,14 @@ namespace ImportDocumentsTool
                 {
                     foreach (var pair in DocumentLoader.LoadOutgoingInvoices(Settings.Instance.ImportPath, Settings.Instance.OutgoingInvoicesMask))
                     {
-                        docs.AddRange(pair.Value.Select(doc1 => new DocumentStubHeader(doc1, pair.Key)));
+                        docs.AddRange(pair.Value.Select(doc => new DocumentStubHeader(doc, pair.Key)));
                     }
                 }
                 if (!string.IsNullOrEmpty(Settings.Instance.IncomingInvoicesMask))
                 {
                     foreach (var pair in DocumentLoader.LoadIncomingInvoices(Settings.Instance.ImportPath, Settings.Instance.IncomingInvoicesMask))
                     {
-                        docs.AddRange(pair.Value.Select(doc1 => new DocumentStubHeader(doc1, pair.Key)));
+                        docs.AddRange(pair.Value.Select(doc => new DocumentStubHeader(doc, pair.Key)));
                     }
                 }
                 // Newest date first. Equal dates order by number, so "5" comes before "7".
