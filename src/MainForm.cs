@@ -149,7 +149,7 @@ namespace ImportDocumentsTool
 				    .ImportDocumentsForConception(documents, Settings.Instance.MappingConceptionCode)
 				    .CallSync();
 
-			    MessageBox.Show($"Успешно загружены накладные: {string.Join(", ", documents.Select(i => i.Number.ToString()).ToArray())}");
+			    MessageBox.Show($"Успешно загружены накладные: {string.Join(", ", documents.Select(i => i.Number))}");
 		    }
 		    catch (Exception error)
 		    {
