@@ -175,7 +175,7 @@ namespace ImportDocumentsTool
 		{
 			// Missing or empty gives null. Case is ignored, so "True" is true and any other text,
 			// such as "yes", is false.
-			return attr == null || string.IsNullOrEmpty(attr.InnerXml) ? (bool?)null : attr.InnerXml.ToLower() == "true";
+			return attr == null || string.IsNullOrEmpty(attr.Value) ? (bool?)null : attr.Value.ToLower() == "true";
 		}
 
 		public Settings GetCopy()
